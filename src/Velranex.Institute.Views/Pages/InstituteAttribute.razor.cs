@@ -116,7 +116,7 @@ public class InstituteAttribute : UiElement
             columnBuilder.AddAttribute(29, "Title", localization.GetString<InstituteLanguageModel>(x => x.DataGrid.TypeColumn));
             columnBuilder.AddAttribute(30, "CellTemplate", (RenderFragment<Models.InstituteAttribute>)(context => cellBuilder =>
             {
-                cellBuilder.OpenComponent<MudChip>(31);
+                cellBuilder.OpenComponent<MudChip<string>>(31);
                 cellBuilder.AddAttribute(32, "Class", "d-flex");
                 cellBuilder.AddAttribute(33, "Label", true);
                 cellBuilder.AddAttribute(34, "ChildContent", (RenderFragment)(chipBuilder =>

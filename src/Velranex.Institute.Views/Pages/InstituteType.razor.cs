@@ -101,7 +101,7 @@ namespace Velranex.Institute.Views.Pages
                     __builder2.AddAttribute(52, "Row", true);
                     __builder2.AddAttribute(53, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                     {
-                        if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Modify))
+                        if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Update))
                         {
                             __builder3.OpenComponent<MudIconButton>(54);
                             __builder3.AddAttribute(55, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M3 17.25V21h3.75L17.81 9.94l-3.75-3.75L3 17.25zM20.71 7.04c.39-.39.39-1.02 0-1.41l-2.34-2.34c-.39-.39-1.02-.39-1.41 0l-1.83 1.83 3.75 3.75 1.83-1.83z\"/>");
@@ -112,7 +112,7 @@ namespace Velranex.Institute.Views.Pages
                             __builder3.AddAttribute(60, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => UpdateInstituteType(context)));
                             __builder3.CloseComponent();
                         }
-                        if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Remove))
+                        if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Delete))
                         {
                             __builder3.OpenComponent<MudIconButton>(61);
                             __builder3.AddAttribute(62, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M6 19c0 1.1.9 2 2 2h8c1.1 0 2-.9 2-2V7H6v12zM19 4h-3.5l-1-1h-5l-1 1H5v2h14V4z\"/>");
@@ -155,7 +155,7 @@ namespace Velranex.Institute.Views.Pages
         {
             var choice = await popupService.ShowMessageDialog(Core.Models.General.Popup.DialogType.Question, (InstituteLanguageModel x) => x.Messages.ConfirmDeleteMessage);
 
-            if (choice != Core.Models.General.Popup.PopupDialogResult.Primary)
+            if (choice != Core.Models.General.Popup.PopupDialogResult.Yes)
                 return;
 
             await instituteTypeService.Delete(entry.EntryId, response => DefaultErrorProvider.ShowDefaultDeleteSuccessMessage(response, popupService));
@@ -181,7 +181,7 @@ namespace Velranex.Institute.Views.Pages
 
                 var (dialogResult, updatedValue) = await popupService.ShowDialog<InstituteTypeDialog, Models.InstituteType>(parameters: dialogParameters);
 
-                if (dialogResult != Core.Models.General.Popup.PopupDialogResult.Primary || updatedValue is null)
+                if (dialogResult != Core.Models.General.Popup.PopupDialogResult.Ok || updatedValue is null)
                     return;
             }
 

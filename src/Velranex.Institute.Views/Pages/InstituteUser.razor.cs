@@ -75,7 +75,7 @@ public partial class InstituteUser
     private async Task DeleteInstitute(InstitutePositionUser entry)
     {
         if (await popupService.ShowMessageDialog(Core.Models.General.Popup.DialogType.YesNo, 
-                (InstituteLanguageModel x) => x.Messages.ConfirmDeleteMessage) != Core.Models.General.Popup.PopupDialogResult.Ok)
+                (InstituteLanguageModel x) => x.Messages.ConfirmDeleteMessage) != Core.Models.General.Popup.PopupDialogResult.Yes)
         {
             return;
         }

@@ -145,7 +145,7 @@ public class OwnInstitute : UiElement {
 
         var (dialogResult, institute) = await popupService.ShowDialog<InstitutePositionUserDialog, InstitutePositionUser>(parameters: parameters);
 
-        if (dialogResult != PopupDialogResult.OK || institute == null) {
+        if (dialogResult != PopupDialogResult.Ok || institute == null) {
             return;
         }
 
@@ -154,7 +154,7 @@ public class OwnInstitute : UiElement {
     }
 
     async Task DeleteInstitute(InstitutePositionUser entry) {
-        if (await popupService.ShowMessageDialog<InstituteLanguageModel>(DialogType.Confirm, x => x.Messages.ConfirmDeleteMessage) != PopupDialogResult.OK) {
+        if (await popupService.ShowMessageDialog<InstituteLanguageModel>(DialogType.Confirm, x => x.Messages.ConfirmDeleteMessage) != PopupDialogResult.Ok) {
             return;
         }
 
@@ -171,7 +171,7 @@ public class OwnInstitute : UiElement {
 
         var (dialogResult, institute) = await popupService.ShowDialog<InstitutePositionUserDialog, InstitutePositionUser>(parameters: parameters);
 
-        if (dialogResult != PopupDialogResult.OK || institute == null) {
+        if (dialogResult != PopupDialogResult.Ok || institute == null) {
             return;
         }
 
@@ -181,7 +181,7 @@ public class OwnInstitute : UiElement {
         i => i.User
     };
 
-        await institutePositionUserService.Update(entry.EntryId, entry, institute, updateBy,  response => DefaultErrorProvider.ShowDefaultEditSuccessMessage(response, popupService));
+        await institutePositionUserService.Update(entry.EntryId, entry, institute, updateBy, null, response => DefaultErrorProvider.ShowDefaultEditSuccessMessage(response, popupService));
         await RefreshData();
     }
 

@@ -152,8 +152,8 @@ public class InstituteAttributeDialog : ComponentBase
                 {
                     itemBuilder.OpenComponent<MudCheckBox<bool>>(69);
                     itemBuilder.AddAttribute(70, "Label", localization.GetString<CoreLanguageModel>(x => x.General.MustBeFilled));
-                    itemBuilder.AddAttribute(71, "Checked", data.Required);
-                    itemBuilder.AddAttribute(72, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => data.Required = value));
+                    itemBuilder.AddAttribute(71, "Value", data.Required);
+                    itemBuilder.AddAttribute(72, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => data.Required = value));
                     itemBuilder.CloseComponent();
                 }));
                 gridBuilder.CloseComponent();
@@ -207,7 +207,7 @@ public class InstituteAttributeDialog : ComponentBase
         DialogOptions options = new DialogOptions()
         {
             CloseOnEscapeKey = false,
-            DisableBackdropClick = true,
+            BackdropClick = false,
             Position = DialogPosition.TopCenter,
             CloseButton = false
         };

@@ -308,7 +308,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
         private RenderFragment RenderActions => builder =>
         {
             builder.OpenComponent<MudButton>(0);
-            builder.AddAttribute(1, nameof(MudButton.DisableElevation), true);
+            builder.AddAttribute(1, nameof(MudButton.DropShadow), false);
             builder.AddAttribute(2, nameof(MudButton.Variant), Variant.Filled);
             builder.AddAttribute(3, nameof(MudButton.Color), Color.Primary);
             builder.AddAttribute(4, nameof(MudButton.OnClick), EventCallback.Factory.Create<MouseEventArgs>(this, Confirm));
@@ -322,7 +322,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
         ");
 
             builder.OpenComponent<MudButton>(7);
-            builder.AddAttribute(8, nameof(MudButton.DisableElevation), true);
+            builder.AddAttribute(8, nameof(MudButton.DropShadow), false);
             builder.AddAttribute(9, nameof(MudButton.Variant), Variant.Filled);
             builder.AddAttribute(10, nameof(MudButton.OnClick), EventCallback.Factory.Create<MouseEventArgs>(this, Cancel));
             builder.AddAttribute(11, nameof(MudButton.ChildContent), (RenderFragment) (child =>
@@ -426,7 +426,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
             var options = new DialogOptions 
             { 
                 CloseOnEscapeKey = false, 
-                DisableBackdropClick = true, 
+                BackdropClick = false, 
                 Position = DialogPosition.TopCenter,
                 CloseButton = false
             };

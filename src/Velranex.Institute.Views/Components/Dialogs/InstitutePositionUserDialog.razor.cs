@@ -75,7 +75,7 @@ public partial class InstitutePositionUserDialog
 
         userSearchDisplayProperties = GetUiParameter<InstituteUiSettingsModel, List<UserDisplayProperty>>(x => x.InstituteUser?.AddUserSearchProperties);
 
-        var options = new DialogOptions { CloseOnEscapeKey = false, DisableBackdropClick = true, Position = DialogPosition.TopCenter, CloseButton = false };
+        var options = new DialogOptions { CloseOnEscapeKey = false, BackdropClick = false, Position = DialogPosition.TopCenter, CloseButton = false };
         MudDialog.SetOptions(options);
 
         isLoading = true;

@@ -68,7 +68,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
             DialogOptions options = new DialogOptions
             {
                 CloseOnEscapeKey = false,
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 Position = DialogPosition.TopCenter,
                 CloseButton = false
             };
@@ -436,9 +436,9 @@ namespace Velranex.Institute.Views.Components.Dialogs
             {
                 foreach (var item in data.Attributes ?? new List<AttributeWithoutRelated>())
                 {
-                    cell.OpenComponent<MudChip>(95);
+                    cell.OpenComponent<MudChip<AttributeWithoutRelated>>(95);
                     cell.AddAttribute(96, "Label", true);
-                    cell.AddAttribute(97, "OnClose", EventCallback.Factory.Create<MudChip>(this, () => RemoveAttribute(item)));
+                    cell.AddAttribute(97, "OnClose", EventCallback.Factory.Create<MudChip<AttributeWithoutRelated>>(this, () => RemoveAttribute(item)));
                     cell.AddAttribute(98, "Value", item);
                     cell.AddAttribute(99, "Color", Color.Info);
                     cell.AddAttribute(100, "ChildContent", (RenderFragment)(text =>
@@ -504,9 +504,9 @@ namespace Velranex.Institute.Views.Components.Dialogs
             {
                 foreach (var item in data.Positions ?? new List<PositionWithoutRelated>())
                 {
-                    cell.OpenComponent<MudChip>(136);
+                    cell.OpenComponent<MudChip<PositionWithoutRelated>>(136);
                     cell.AddAttribute(137, "Label", true);
-                    cell.AddAttribute(138, "OnClose", EventCallback.Factory.Create<MudChip>(this, () => RemovePosition(item)));
+                    cell.AddAttribute(138, "OnClose", EventCallback.Factory.Create<MudChip<PositionWithoutRelated>>(this, () => RemovePosition(item)));
                     cell.AddAttribute(139, "Value", item);
                     cell.AddAttribute(140, "Color", Color.Info);
                     cell.AddAttribute(141, "ChildContent", (RenderFragment)(text =>

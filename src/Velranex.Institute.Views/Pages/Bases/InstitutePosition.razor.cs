@@ -100,7 +100,7 @@ public class InstitutePosition : UiElement
                 columns.AddAttribute(28, "Property", (Expression<Func<Models.InstitutePosition, object>>)(t => t.Name));
                 columns.AddAttribute(29, "Title",
                                      localization.GetString((InstituteLanguageModel x) => x.DataGrid.NameColumn));
-                columns.AddAttribute(30, "ContextCellTemplate",
+                columns.AddAttribute(30, "CellTemplate",
                                      (RenderFragment<Models.InstitutePosition>)(context => cell =>
                                          cell.AddContent(31, localization.GetStringOrDefault(context.Name, ""))));
                 columns.CloseComponent();
@@ -111,7 +111,7 @@ public class InstitutePosition : UiElement
                 columns.AddAttribute(35, "Property", (Expression<Func<Models.InstitutePosition, object>>)(t => t.Description));
                 columns.AddAttribute(36, "Title",
                                      localization.GetString((InstituteLanguageModel x) => x.DataGrid.DescriptionColumn));
-                columns.AddAttribute(37, "ContextCellTemplate",
+                columns.AddAttribute(37, "CellTemplate",
                                      (RenderFragment<Models.InstitutePosition>)(context => cell =>
                                          cell.AddContent(38, localization.GetStringOrDefault(context.Description, ""))));
                 columns.CloseComponent();
@@ -122,7 +122,7 @@ public class InstitutePosition : UiElement
                                      localization.GetString((InstituteLanguageModel x) => x.DataGrid.CreatedAtColumn));
                 columns.AddAttribute(42, "Sortable", true);
                 columns.AddAttribute(43, "Groupable", false);
-                columns.AddAttribute(44, "ContextCellTemplate",
+                columns.AddAttribute(44, "CellTemplate",
                                      (RenderFragment<Models.InstitutePosition>)(context => cell =>
                                          cell.AddContent(45, localization.GetDateTimeAsString(
                                                              context.CreatedAt,

@@ -193,7 +193,7 @@ public class InstitutePositionDialog : ComponentBase
             var options = new DialogOptions
             {
                   CloseOnEscapeKey = false,
-                  DisableBackdropClick = true,
+                  BackdropClick = false,
                   Position = DialogPosition.TopCenter,
                   CloseButton = false
             };
