@@ -96,4 +96,33 @@ public class InstitutePageTests : PageTest
         page.WaitForAssertion(() => Assert.Empty(Rows(page)));
         Assert.Equal(0, await Service<IInstituteService>().GetCount());
     }
+
+    [Fact]
+    public async Task An_empty_required_name_an_invalid_email_or_a_missing_required_value_stops_the_save()
+    {
+        await SeedType();
+        var page = RenderPage<Views.Pages.Institute>();
+        page.FindAll(".mud-toolbar button")[1].Click();
+        Choose<Models.InstituteType>(0, "Hosp");
+        async Task SaveIsRefused()
+        {
+            Button(Dialogs, "Save").Click();
+            await Task.Delay(200);
+            Assert.Single(Dialogs.FindAll(".mud-dialog"));
+            Assert.Equal(0, await Service<IInstituteService>().GetCount());
+        }
+
+        await SaveIsRefused();
+        foreach (var label in new[] { "Name (English)", "Name (Deutsch)", "Description (English)", "Description (Deutsch)" })
+            Field(Dialogs, label).Change("Clinic");
+        Field(Dialogs, "E-mail").Change("not an address");
+        Dialogs.WaitForAssertion(() => Assert.NotEmpty(Dialogs.FindComponents<DynamicInput>()));
+        await SaveIsRefused();
+        Field(Dialogs, "E-mail").Change("info@clinic.example");
+        await SaveIsRefused();
+
+        Dialogs.FindComponent<DynamicInput>().Find("input").Change("12");
+        Button(Dialogs, "Save").Click();
+        page.WaitForAssertion(() => Assert.Single(Rows(page)));
+    }
 }
