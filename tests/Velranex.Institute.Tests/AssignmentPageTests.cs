@@ -23,6 +23,10 @@ public class AssignmentPageTests : PageTest
         Choose<UserBaseData>(0, "Bob");
         Choose<Models.InstitutePosition>(0, "Dir");
         Choose<Models.Institute>(0, "Cli");
+        Dialogs.FindComponent<MudAutocomplete<Models.InstitutePosition>>().Find("input").Input("");
+        Dialogs.FindComponent<MudAutocomplete<Models.Institute>>().Find("input").Input("");
+        Choose<Models.InstitutePosition>(0, "Dir");
+        Choose<Models.Institute>(0, "Cli");
         Dialogs.FindComponents<MudDatePicker>()[0].Find("input").Change("01/02/2026");
         Dialogs.FindComponents<MudDatePicker>()[1].Find("input").Change("12/31/2027");
         Button(Dialogs, "Save").Click();
@@ -51,6 +55,7 @@ public class AssignmentPageTests : PageTest
 
         var page = RenderPage<OwnInstitute>();
         page.WaitForAssertion(() => Assert.Contains("Clinic", Rows(page).Single().TextContent));
+        Assert.Equal(["", ""], Rows(page).Single().Children.Skip(3).Take(2).Select(c => c.TextContent.Trim()));
         Rows(page).Single().QuerySelector("button")!.Click();
         page.WaitForAssertion(() => Assert.Contains("Clinic description", page.FindComponent<InstituteDetailsCard>().Markup));
     }

@@ -83,11 +83,11 @@ public class OwnInstitute : UiElement {
 
             AddColumn(columns, 20, d => d.From,
                 localization.GetString<InstituteLanguageModel>(x => x.DataGrid.FromColumn), true, false,
-                context => content => content.AddContent(0, localization.GetDateTimeAsString(context.From ??= default(DateTime), DateTimeType.DateTime)));
+                context => content => content.AddContent(0, context.From is null ? "" : localization.GetDateTimeAsString(context.From.Value, DateTimeType.DateTime)));
 
             AddColumn(columns, 30, d => d.To,
                 localization.GetString<InstituteLanguageModel>(x => x.DataGrid.ToColumn), true, false,
-                context => content => content.AddContent(0, localization.GetDateTimeAsString(context.To ??= default(DateTime), DateTimeType.DateTime)));
+                context => content => content.AddContent(0, context.To is null ? "" : localization.GetDateTimeAsString(context.To.Value, DateTimeType.DateTime)));
 
             AddColumn(columns, 40, d => d.CreatedAt,
                 localization.GetString<InstituteLanguageModel>(x => x.DataGrid.CreatedAtColumn), true, false,

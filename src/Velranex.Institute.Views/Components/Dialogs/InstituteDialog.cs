@@ -452,7 +452,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
         /// <summary>
         /// Closes the dialog and saves all changes
         /// </summary>
-        private async void Confirm()
+        private async Task Confirm()
         {
             if (contactCard == null!)
                 return;

@@ -135,14 +135,14 @@ public partial class InstitutePositionUserDialog
     {
         selectedPosition = position;
         data.Position = selectedPosition;
-        data.PositionId = selectedPosition.EntryId;
+        data.PositionId = selectedPosition?.EntryId ?? 0;
     }
 
     private void SelectedInstituteChanged(Institute institute)
     {
         selectedInstitute = institute;
         data.Institute = selectedInstitute;
-        data.InstituteId = selectedInstitute.EntryId;
+        data.InstituteId = selectedInstitute?.EntryId ?? 0;
     }
     #region Commands
 
@@ -151,7 +151,7 @@ public partial class InstitutePositionUserDialog
         MudDialog.Cancel();
     }
 
-    private async void Confirm()
+    private async Task Confirm()
     {
         if(form is null)
         {

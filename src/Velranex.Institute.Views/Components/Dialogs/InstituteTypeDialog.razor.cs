@@ -215,7 +215,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
             var dataPositionsEntryIds = original?.Positions?.Select(x => x.EntryId).ToList() ?? new List<int>();
             var modelPositionsEntryIds = data.Positions?.Select(x => x.EntryId).ToList() ?? new List<int>();
 
-            if (original != null)
+            if (original != null && result)
             {
                 var (attributesToAdd, attributesToDelete) = Differences(dataAttributesEntryIds, modelAttributesEntryIds);
 
