@@ -65,7 +65,7 @@ namespace Velranex.Institute.Views.Pages
                     __builder2.AddAttribute(12, "Color", Color.Primary);
                     __builder2.AddAttribute(13, "Variant", Variant.Filled);
                     __builder2.AddAttribute(14, "DisableElevation", true);
-                    __builder2.AddAttribute(15, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M17.65 6.35C16.2 4.9 14.21 4 12 4c-4.42 0-7.99 3.58-7.99 8s3.57 8 7.99 8c3.73 0 6.84-2.55 7.73-6h-2.08c-.82 2.33-3.04 4-5.65 4-3.31 0-6-2.69-6-6s2.69-6 6-6c1.66 0 3.14.69 4.22 1.78L13 11h7V4l-2.35 2.35z\"/>");
+                    __builder2.AddAttribute(15, "Icon", Icons.Material.Filled.Refresh);
                     __builder2.AddAttribute(16, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, RefreshData));
                     __builder2.CloseComponent();
                     if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Create))
@@ -75,7 +75,7 @@ namespace Velranex.Institute.Views.Pages
                         __builder2.AddAttribute(19, "Color", Color.Tertiary);
                         __builder2.AddAttribute(20, "DisableElevation", true);
                         __builder2.AddAttribute(21, "Class", "ml-2");
-                        __builder2.AddAttribute(22, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z\"/>");
+                        __builder2.AddAttribute(22, "Icon", Icons.Material.Filled.Add);
                         __builder2.AddAttribute(23, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, CreateInstituteType));
                         __builder2.CloseComponent();
                     }
@@ -104,7 +104,7 @@ namespace Velranex.Institute.Views.Pages
                         if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Update))
                         {
                             __builder3.OpenComponent<MudIconButton>(54);
-                            __builder3.AddAttribute(55, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M3 17.25V21h3.75L17.81 9.94l-3.75-3.75L3 17.25zM20.71 7.04c.39-.39.39-1.02 0-1.41l-2.34-2.34c-.39-.39-1.02-.39-1.41 0l-1.83 1.83 3.75 3.75 1.83-1.83z\"/>");
+                            __builder3.AddAttribute(55, "Icon", Icons.Material.Filled.Edit);
                             __builder3.AddAttribute(56, "Variant", Variant.Outlined);
                             __builder3.AddAttribute(57, "Size", Size.Small);
                             __builder3.AddAttribute(58, "Color", Color.Info);
@@ -115,7 +115,7 @@ namespace Velranex.Institute.Views.Pages
                         if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Delete))
                         {
                             __builder3.OpenComponent<MudIconButton>(61);
-                            __builder3.AddAttribute(62, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M6 19c0 1.1.9 2 2 2h8c1.1 0 2-.9 2-2V7H6v12zM19 4h-3.5l-1-1h-5l-1 1H5v2h14V4z\"/>");
+                            __builder3.AddAttribute(62, "Icon", Icons.Material.Filled.Delete);
                             __builder3.AddAttribute(63, "Variant", Variant.Outlined);
                             __builder3.AddAttribute(64, "Size", Size.Small);
                             __builder3.AddAttribute(65, "Color", Color.Error);

@@ -396,7 +396,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
                 cell.AddAttribute(70, "Value", selectedAttribute);
                 cell.AddAttribute(71, "ValueChanged", EventCallback.Factory.Create<InstituteAttribute>(this, SelectAttribute));
                 cell.AddAttribute(72, "Placeholder", localization.GetString<CoreLanguageModel>(x => x.General.PleaseSelect));
-                cell.AddAttribute(73, "AdornmentIcon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M7 10l5 5 5-5z\"/>");
+                cell.AddAttribute(73, "AdornmentIcon", Icons.Material.Filled.ArrowDropDown);
                 cell.AddAttribute(74, "AdornmentColor", Color.Primary);
                 cell.AddAttribute(75, "HelperText", localization.GetString<InstituteLanguageModel>(x => x.Dialogs.Attributes));
                 cell.AddAttribute(76, "ChildContent", (RenderFragment)(options =>
@@ -421,7 +421,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
                 cell.AddAttribute(86, "Variant", Variant.Filled);
                 cell.AddAttribute(87, "DisableElevation", true);
                 cell.AddAttribute(88, "Color", Color.Success);
-                cell.AddAttribute(89, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z\"/>");
+                cell.AddAttribute(89, "Icon", Icons.Material.Filled.Add);
                 cell.AddAttribute(90, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, AddAttribute));
                 cell.CloseComponent();
 
@@ -464,7 +464,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
                 cell.AddAttribute(111, "Value", selectedPosition);
                 cell.AddAttribute(112, "ValueChanged", EventCallback.Factory.Create<InstitutePosition>(this, SelectPosition));
                 cell.AddAttribute(113, "Placeholder", localization.GetString<CoreLanguageModel>(x => x.General.PleaseSelect));
-                cell.AddAttribute(114, "AdornmentIcon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M7 10l5 5 5-5z\"/>");
+                cell.AddAttribute(114, "AdornmentIcon", Icons.Material.Filled.ArrowDropDown);
                 cell.AddAttribute(115, "AdornmentColor", Color.Primary);
                 cell.AddAttribute(116, "HelperText", localization.GetString<InstituteLanguageModel>(x => x.Dialogs.Positions));
                 cell.AddAttribute(117, "ChildContent", (RenderFragment)(options =>
@@ -487,7 +487,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
                 cell.OpenComponent<MudIconButton>(125);
                 cell.AddAttribute(126, "Class", "align-self-start mt-1 ml-2");
                 cell.AddAttribute(127, "Variant", Variant.Filled);
-                cell.AddAttribute(128, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z\"/>");
+                cell.AddAttribute(128, "Icon", Icons.Material.Filled.Add);
                 cell.AddAttribute(129, "Color", Color.Success);
                 cell.AddAttribute(130, "DisableElevation", true);
                 cell.AddAttribute(131, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, AddPosition));
