@@ -46,7 +46,7 @@ public partial class Institute : UiElement
 
     private async Task<int> CountEntities(QueryObject query)
     {
-        return (int)await instituteService.GetCount(query);
+        return await instituteService.GetCount(query);
     }
 
     #endregion

@@ -210,7 +210,7 @@ public class InstituteAttribute : UiElement
     /// <param name="query">The query.</param>
     /// <returns></returns>
     private async Task<int> CountEntities(Core.Models.Technical.Query.QueryObject query)
-        => (int) await instituteAttributeService.GetCount(query);
+        => await instituteAttributeService.GetCount(query);
 
     /// <summary>
     /// Creates a new entity

@@ -143,7 +143,7 @@ namespace Velranex.Institute.Views.Pages
             => await instituteTypeService.Get(query);
 
         private async Task<int> CountEntities(QueryObject query)
-            => (int)await instituteTypeService.GetCount(query);
+            => await instituteTypeService.GetCount(query);
 
         private async Task CreateInstituteType()
         {
@@ -190,7 +190,7 @@ namespace Velranex.Institute.Views.Pages
 
         private async Task GetInstituteTypeCount()
         {
-            var result = await instituteTypeService.GetCount();
+            await instituteTypeService.GetCount();
 
             await RefreshData();
         }

@@ -63,7 +63,7 @@ public partial class InstituteUser
     
     private async Task<int> CountEntities(QueryObject query)
     {
-        return (int)await institutePositionUserService.GetCount(query);
+        return await institutePositionUserService.GetCount(query);
     }
 
     private async Task CreateInstitute()

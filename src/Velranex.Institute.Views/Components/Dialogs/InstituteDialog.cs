@@ -243,7 +243,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
                     child.AddAttribute(63, nameof(MudGrid.Class), "d-flex py-4");
                     child.AddAttribute(64, nameof(MudGrid.ChildContent), (RenderFragment) (grid =>
                     {
-                        if (data.AttributesWithValues != null!)
+                        if (data.AttributesWithValues != null)
                         {
                             foreach (var attribute in data.AttributesWithValues)
                             {
@@ -401,7 +401,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
         /// <inheritdoc />
         protected override async Task OnInitializedAsync()
         {
-            if (Model == null!)
+            if (Model == null)
             {
                 data.Contacts = new Contact();
                 data.Announcements = new List<Announcement>();
@@ -439,8 +439,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
 
             if (data.ParentId != null)
             {
-                var se = await instituteService.GetById((int)data.ParentId!);
-                parentInstitute = se;
+                parentInstitute = await instituteService.GetById((int)data.ParentId);
             }
         }
 
@@ -454,18 +453,18 @@ namespace Velranex.Institute.Views.Components.Dialogs
         /// </summary>
         private async Task Confirm()
         {
-            if (contactCard == null!)
+            if (contactCard == null)
                 return;
 
             bool valid = await contactCard.Validate();
 
-            if(data.AttributesWithValues == null!)
+            if(data.AttributesWithValues == null)
                 return;
 
             var sd = new Dictionary<int, string>();
             foreach (var attributeWithValue in data.AttributesWithValues)
             {
-                if(attributeWithValue.Value == null!)
+                if(attributeWithValue.Value == null)
                     continue;
 
                 sd.Add(attributeWithValue.EntryId, attributeWithValue.Value);
@@ -494,7 +493,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
                     r => DefaultErrorProvider.ShowDefaultCreateSuccessMessage(r, popupService));
             isLoading = false;
 
-            if(response != null!)
+            if(response != null)
                 MudDialog.Close();
         }
 

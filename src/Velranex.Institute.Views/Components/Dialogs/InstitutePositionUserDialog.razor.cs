@@ -101,8 +101,7 @@ public partial class InstitutePositionUserDialog
         }
         QueryObject query = new();
         query = query.AddFilter("EntryId", data.User.EntryId);
-        UserBaseData user = (await userService.GetUserBaseData(query)).FirstOrDefault();
-        return user;
+        return (await userService.GetUserBaseData(query)).FirstOrDefault();
     }
     private async Task GetPositions()
     {
@@ -119,8 +118,7 @@ public partial class InstitutePositionUserDialog
                 { "Description", FilterType.StartsWith }
             }, value);
         }
-        var items = await instituteService.Get(query);
-        return items.AsEnumerable();
+        return await instituteService.Get(query);
     }
     private void SelectedUserChanged(UserBaseData user)
     {

@@ -195,7 +195,7 @@ public class InstitutePosition : UiElement
     /// </summary>
     /// <param name="query">The query to count.</param>
     private async Task<int> CountEntities(QueryObject query) =>
-        (int)await institutePositionService.GetCount(query);
+        await institutePositionService.GetCount(query);
 
     /// <summary>
     /// Create Institute Form.
