@@ -39,7 +39,7 @@ public partial class Institute : UiElement
 
     #region DATA GRID FUNCTIONS
 
-    private async Task<IEnumerable<Models.Institute>> ReadFilteredDiaryEntry(QueryObject query)
+    private async Task<IEnumerable<Models.Institute>> ReadFilteredEntries(QueryObject query)
     {
         return await instituteService.Get(query);
     }

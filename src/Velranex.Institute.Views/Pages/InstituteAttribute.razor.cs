@@ -75,7 +75,7 @@ public class InstituteAttribute : UiElement
             localization.GetString<InstituteLanguageModel>(x => x.Menu.SubMenuBaseDatas.Attribute));
         builder.AddAttribute(2, "DataSource",
             new Func<Dictionary<string, IEnumerable<(string, string)>>, (string, string), int, int, Task<IEnumerable<Models.InstituteAttribute>>>(
-                (f, s, o, l) => ReadFilteredDiaryEntry(QueryObject.FromBasicParts(f, s, o, l))));
+                (f, s, o, l) => ReadFilteredEntries(QueryObject.FromBasicParts(f, s, o, l))));
         builder.AddAttribute(3, "FilteredItemsCount",
             new Func<Dictionary<string, IEnumerable<(string, string)>>, Task<int>>(
                 f => CountEntities(QueryObject.FromBasicParts(f, null, null, null))));
@@ -103,7 +103,7 @@ public class InstituteAttribute : UiElement
                 toolbarBuilder.AddAttribute(20, "DisableElevation", true);
                 toolbarBuilder.AddAttribute(21, "Class", "ml-2");
                 toolbarBuilder.AddAttribute(22, "Icon", Icons.Material.Filled.Add);
-                toolbarBuilder.AddAttribute(23, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CreateInstitute));
+                toolbarBuilder.AddAttribute(23, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CreateInstituteAttribute));
                 toolbarBuilder.CloseComponent();
             }
         }));
@@ -170,7 +170,7 @@ public class InstituteAttribute : UiElement
                     stackBuilder.AddAttribute(70, "Color", Color.Info);
                     stackBuilder.AddAttribute(71, "Title", localization.GetString<CoreLanguageModel>(x => x.General.Edit));
                     stackBuilder.AddAttribute(72, "OnClick",
-                        EventCallback.Factory.Create<MouseEventArgs>(this, () => UpdateInstitute(context)));
+                        EventCallback.Factory.Create<MouseEventArgs>(this, () => UpdateInstituteAttribute(context)));
                     stackBuilder.CloseComponent();
                 }
 
@@ -183,7 +183,7 @@ public class InstituteAttribute : UiElement
                     stackBuilder.AddAttribute(77, "Color", Color.Error);
                     stackBuilder.AddAttribute(78, "Title", localization.GetString<CoreLanguageModel>(x => x.General.Delete));
                     stackBuilder.AddAttribute(79, "OnClick",
-                        EventCallback.Factory.Create<MouseEventArgs>(this, () => DeleteInstitute(context)));
+                        EventCallback.Factory.Create<MouseEventArgs>(this, () => DeleteInstituteAttribute(context)));
                     stackBuilder.CloseComponent();
                 }
             }));
@@ -200,7 +200,7 @@ public class InstituteAttribute : UiElement
     /// </summary>
     /// <param name="query">The query.</param>
     /// <returns></returns>
-    private async Task<IEnumerable<Models.InstituteAttribute>> ReadFilteredDiaryEntry(
+    private async Task<IEnumerable<Models.InstituteAttribute>> ReadFilteredEntries(
         Core.Models.Technical.Query.QueryObject query)
         => await instituteAttributeService.Get(query);
 
@@ -215,7 +215,7 @@ public class InstituteAttribute : UiElement
     /// <summary>
     /// Creates a new entity
     /// </summary>
-    private async Task CreateInstitute()
+    private async Task CreateInstituteAttribute()
     {
         await popupService.ShowDialog<InstituteAttributeDialog>();
         await RefreshData();
@@ -225,7 +225,7 @@ public class InstituteAttribute : UiElement
     /// Deletes the entity
     /// </summary>
     /// <param name="entry"></param>
-    private async Task DeleteInstitute(Models.InstituteAttribute entry)
+    private async Task DeleteInstituteAttribute(Models.InstituteAttribute entry)
     {
         var result =
             await popupService.ShowMessageDialog<InstituteLanguageModel>(Core.Models.General.Popup.DialogType.Question, x => x.Messages.ConfirmDeleteMessage);
@@ -242,7 +242,7 @@ public class InstituteAttribute : UiElement
     /// Updates the entity
     /// </summary>
     /// <param name="entry"></param>
-    private async Task UpdateInstitute(Models.InstituteAttribute entry)
+    private async Task UpdateInstituteAttribute(Models.InstituteAttribute entry)
     {
         var parameters = new Dictionary<string, object>()
         {
@@ -258,7 +258,7 @@ public class InstituteAttribute : UiElement
     /// Gets the entities count entities.
     /// </summary>
     /// <returns></returns>
-    private async Task GetInstituteCount()
+    private async Task GetInstituteAttributeCount()
     {
         await instituteAttributeService.GetCount();
         await RefreshData();

@@ -51,7 +51,7 @@ namespace Velranex.Institute.Views.Pages
             {
                 __builder.OpenComponent<DataGrid<Models.InstituteType, Models.InstituteType>>(0);
                 __builder.AddAttribute(1, "Header", localization.GetString((InstituteLanguageModel x) => x.Menu.SubMenuBaseDatas.Type));
-                __builder.AddAttribute(2, "DataSource", new Func<Dictionary<string, IEnumerable<(string Value, string Display)>>, ( string SortColumn, string SortDirection), int, int, Task<IEnumerable<Models.InstituteType>>>((f, s, o, l) => ReadFilteredDiaryEntry(QueryObject.FromBasicParts(f, s, o, l))));
+                __builder.AddAttribute(2, "DataSource", new Func<Dictionary<string, IEnumerable<(string Value, string Display)>>, ( string SortColumn, string SortDirection), int, int, Task<IEnumerable<Models.InstituteType>>>((f, s, o, l) => ReadFilteredEntries(QueryObject.FromBasicParts(f, s, o, l))));
                 __builder.AddAttribute(3, "FilteredItemsCount", new Func<Dictionary<string, IEnumerable<(string Value, string Display)>>, Task<int>>(f => CountEntities(QueryObject.FromBasicParts(f))));
                 __builder.AddAttribute(4, "PageSizeOptions", new int[] { 10, 50, 70, 100 });
                 __builder.AddAttribute(5, "MultiSelection", false);
@@ -139,7 +139,7 @@ namespace Velranex.Institute.Views.Pages
             }
         }
 
-        private async Task<IEnumerable<Models.InstituteType>> ReadFilteredDiaryEntry(QueryObject query)
+        private async Task<IEnumerable<Models.InstituteType>> ReadFilteredEntries(QueryObject query)
             => await instituteTypeService.Get(query);
 
         private async Task<int> CountEntities(QueryObject query)

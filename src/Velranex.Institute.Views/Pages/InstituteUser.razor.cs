@@ -56,7 +56,7 @@ public partial class InstituteUser
 
     #endregion
 
-    private async Task<IEnumerable<InstitutePositionUser>> ReadFilteredDiaryEntry(QueryObject query)
+    private async Task<IEnumerable<InstitutePositionUser>> ReadFilteredEntries(QueryObject query)
     {
         return await institutePositionUserService.GetInstitutePositionUserWithDetails(query);
     }
@@ -66,13 +66,13 @@ public partial class InstituteUser
         return await institutePositionUserService.GetCount(query);
     }
 
-    private async Task CreateInstitute()
+    private async Task CreateInstitutePositionUser()
     {
         await popupService.ShowDialog<InstitutePositionUserDialog>();
         await RefreshData();
     }
 
-    private async Task DeleteInstitute(InstitutePositionUser entry)
+    private async Task DeleteInstitutePositionUser(InstitutePositionUser entry)
     {
         if (await popupService.ShowMessageDialog(Core.Models.General.Popup.DialogType.YesNo, 
                 (InstituteLanguageModel x) => x.Messages.ConfirmDeleteMessage) != Core.Models.General.Popup.PopupDialogResult.Yes)
@@ -85,7 +85,7 @@ public partial class InstituteUser
         await RefreshData();
     }
 
-    private async Task UpdateInstitute(InstitutePositionUser entry)
+    private async Task UpdateInstitutePositionUser(InstitutePositionUser entry)
     {
         var parameters = new Dictionary<string, object>()
         {

@@ -47,7 +47,7 @@ public class OwnInstitute : UiElement {
         builder.AddAttribute(1, "Header", localization.GetString<InstituteLanguageModel>(x => x.Menu.OwnInstitute));
         builder.AddAttribute(2, "DataSource",
             new Func<Dictionary<string, IEnumerable<(string, string)>>, (string, string), int, int, Task<IEnumerable<InstitutePositionUser>>>(
-                (filters, sorting, offset, limit) => ReadFilteredDiaryEntry(QueryObject.FromBasicParts(filters, sorting, offset, limit))));
+                (filters, sorting, offset, limit) => ReadFilteredEntries(QueryObject.FromBasicParts(filters, sorting, offset, limit))));
         builder.AddAttribute(3, "FilteredItemsCount",
             new Func<Dictionary<string, IEnumerable<(string, string)>>, Task<int>>(
                 filters => CountEntities(QueryObject.FromBasicParts(filters, null, null, null))));
@@ -116,7 +116,7 @@ public class OwnInstitute : UiElement {
     }
 
 
-    async Task<IEnumerable<InstitutePositionUser>> ReadFilteredDiaryEntry(QueryObject query) {
+    async Task<IEnumerable<InstitutePositionUser>> ReadFilteredEntries(QueryObject query) {
         return await institutePositionUserService.GetInstitutePositionUserWithDetails(
             query:  await ComplexQueryBuilder(query));
     }
@@ -136,7 +136,7 @@ public class OwnInstitute : UiElement {
         return query;
     }
 
-    async Task CreateInstitute(InstitutePositionUser entry) {
+    async Task CreateInstitutePositionUser(InstitutePositionUser entry) {
 
         var parameters =
             new Dictionary<string, object> {
@@ -153,7 +153,7 @@ public class OwnInstitute : UiElement {
         await RefreshData();
     }
 
-    async Task DeleteInstitute(InstitutePositionUser entry) {
+    async Task DeleteInstitutePositionUser(InstitutePositionUser entry) {
         if (await popupService.ShowMessageDialog<InstituteLanguageModel>(DialogType.Confirm, x => x.Messages.ConfirmDeleteMessage) != PopupDialogResult.Ok) {
             return;
         }
@@ -162,7 +162,7 @@ public class OwnInstitute : UiElement {
         await RefreshData();
     }
 
-    async Task UpdateInstitute(InstitutePositionUser entry) {
+    async Task UpdateInstitutePositionUser(InstitutePositionUser entry) {
 
         var parameters =
             new Dictionary<string, object> {

@@ -56,7 +56,7 @@ public class InstitutePosition : UiElement
             __builder.AddAttribute(2, "DataSource",
                                    new Func<Dictionary<string, IEnumerable<(string, string)>>, (string, string), int, int,
                                        Task<IEnumerable<Models.InstitutePosition>>>(
-                                       (f, s, o, l) => ReadFilteredDiaryEntry(QueryObject.FromBasicParts(f, s, o, l))));
+                                       (f, s, o, l) => ReadFilteredEntries(QueryObject.FromBasicParts(f, s, o, l))));
             __builder.AddAttribute(3, "FilteredItemsCount",
                                    new Func<Dictionary<string, IEnumerable<(string, string)>>, Task<int>>(
                                        (f) => CountEntities(QueryObject.FromBasicParts(f))));
@@ -87,7 +87,7 @@ public class InstitutePosition : UiElement
                     toolBar.AddAttribute(20, "Color", Color.Tertiary);
                     toolBar.AddAttribute(21, "DisableElevation", true);
                     toolBar.AddAttribute(22, "Icon", Icons.Material.Filled.Add);
-                    toolBar.AddAttribute(23, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CreateInstitute));
+                    toolBar.AddAttribute(23, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CreateInstitutePosition));
                     toolBar.CloseComponent();
                 }
             }));
@@ -147,7 +147,7 @@ public class InstitutePosition : UiElement
                         stack.AddAttribute(56, "Color", Color.Info);
                         stack.AddAttribute(57, "Title", localization.GetString((CoreLanguageModel x) => x.General.Edit));
                         stack.AddAttribute(58, "OnClick",
-                                           EventCallback.Factory.Create<MouseEventArgs>(this, () => UpdateInstitute(context)));
+                                           EventCallback.Factory.Create<MouseEventArgs>(this, () => UpdateInstitutePosition(context)));
                         stack.CloseComponent();
                     }
 
@@ -160,7 +160,7 @@ public class InstitutePosition : UiElement
                         stack.AddAttribute(63, "Color", Color.Error);
                         stack.AddAttribute(64, "Title", localization.GetString((CoreLanguageModel x) => x.General.Delete));
                         stack.AddAttribute(65, "OnClick",
-                                           EventCallback.Factory.Create<MouseEventArgs>(this, () => DeleteInstitute(context)));
+                                           EventCallback.Factory.Create<MouseEventArgs>(this, () => DeleteInstitutePosition(context)));
                         stack.CloseComponent();
                     }
                 }));
@@ -187,7 +187,7 @@ public class InstitutePosition : UiElement
     /// Executed to read institute positions.
     /// </summary>
     /// <param name="query">The query to read from.</param>
-    private async Task<IEnumerable<Models.InstitutePosition>> ReadFilteredDiaryEntry(QueryObject query) =>
+    private async Task<IEnumerable<Models.InstitutePosition>> ReadFilteredEntries(QueryObject query) =>
         await institutePositionService.Get(query);
 
     /// <summary>
@@ -198,9 +198,9 @@ public class InstitutePosition : UiElement
         await institutePositionService.GetCount(query);
 
     /// <summary>
-    /// Create Institute Form.
+    /// Create Institute Position Form.
     /// </summary>
-    private async Task CreateInstitute()
+    private async Task CreateInstitutePosition()
     {
         await popupService.ShowDialog<InstitutePositionDialog>();
 
@@ -208,9 +208,9 @@ public class InstitutePosition : UiElement
     }
 
     /// <summary>
-    /// Delete Institute Form.
+    /// Delete Institute Position Form.
     /// </summary>
-    private async Task DeleteInstitute(Models.InstitutePosition entry)
+    private async Task DeleteInstitutePosition(Models.InstitutePosition entry)
     {
         var decision = await popupService.ShowMessageDialog<InstituteLanguageModel>(
             Core.Models.General.Popup.DialogType.YesNo,
@@ -225,9 +225,9 @@ public class InstitutePosition : UiElement
     }
 
     /// <summary>
-    /// Update Institute Form.
+    /// Update Institute Position Form.
     /// </summary>
-    private async Task UpdateInstitute(Models.InstitutePosition entry)
+    private async Task UpdateInstitutePosition(Models.InstitutePosition entry)
     {
         var parameters = new Dictionary<string, object>() { ["Model"] = entry, };
         await popupService.ShowDialog<InstitutePositionDialog>(parameters: parameters);
@@ -236,9 +236,9 @@ public class InstitutePosition : UiElement
     }
 
     /// <summary>
-    /// Count Institutes.
+    /// Count Institute Positions.
     /// </summary>
-    private async Task GetInstituteCount()
+    private async Task GetInstitutePositionCount()
     {
         await institutePositionService.GetCount();
         await RefreshData();
