@@ -74,16 +74,16 @@ public partial class Institute : UiElement
 
     private async Task UpdateInstitute(Velranex.Institute.Models.Institute entry)
     {
-        var detaylisData = await instituteService.GetInstituteWithDetails(entry.EntryId);
+        var instituteWithDetails = await instituteService.GetInstituteWithDetails(entry.EntryId);
             
-        if (detaylisData == null)
+        if (instituteWithDetails == null)
         {
             return;
         }
         
         var parameters = new Dictionary<string, object?>
         {
-            {"Model", detaylisData}
+            {"Model", instituteWithDetails}
         };
         await popupService.ShowDialog<InstituteDialog>(null, parameters);
         await RefreshData();

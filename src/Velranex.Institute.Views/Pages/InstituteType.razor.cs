@@ -165,18 +165,18 @@ namespace Velranex.Institute.Views.Pages
 
         private async Task UpdateInstituteType(Models.InstituteType entry)
         {
-            var controller = await instituteTypeService.GetTypeWithDetails(entry.EntryId);
+            var typeWithDetails = await instituteTypeService.GetTypeWithDetails(entry.EntryId);
 
-            if (controller is not null)
+            if (typeWithDetails is not null)
             {
-                controller.Clone();
+                typeWithDetails.Clone();
             }
 
-            if (controller is not null)
+            if (typeWithDetails is not null)
             {
                 var dialogParameters = new Dictionary<string, object?>
                 {
-                    { nameof(InstituteTypeDialog.Model), controller}
+                    { nameof(InstituteTypeDialog.Model), typeWithDetails}
                 };
 
                 var (dialogResult, updatedValue) = await popupService.ShowDialog<InstituteTypeDialog, Models.InstituteType>(parameters: dialogParameters);

@@ -143,13 +143,13 @@ public class OwnInstitute : UiElement {
                 { "Model", entry },
             };
 
-        var (dialogResult, institute) = await popupService.ShowDialog<InstitutePositionUserDialog, InstitutePositionUser>(parameters: parameters);
+        var (dialogResult, positionUser) = await popupService.ShowDialog<InstitutePositionUserDialog, InstitutePositionUser>(parameters: parameters);
 
-        if (dialogResult != PopupDialogResult.Ok || institute == null) {
+        if (dialogResult != PopupDialogResult.Ok || positionUser == null) {
             return;
         }
 
-        await institutePositionUserService.Create(institute, response => DefaultErrorProvider.ShowDefaultCreateSuccessMessage(response, popupService));
+        await institutePositionUserService.Create(positionUser, response => DefaultErrorProvider.ShowDefaultCreateSuccessMessage(response, popupService));
         await RefreshData();
     }
 
@@ -169,9 +169,9 @@ public class OwnInstitute : UiElement {
                 { "Model", entry },
             };
 
-        var (dialogResult, institute) = await popupService.ShowDialog<InstitutePositionUserDialog, InstitutePositionUser>(parameters: parameters);
+        var (dialogResult, positionUser) = await popupService.ShowDialog<InstitutePositionUserDialog, InstitutePositionUser>(parameters: parameters);
 
-        if (dialogResult != PopupDialogResult.Ok || institute == null) {
+        if (dialogResult != PopupDialogResult.Ok || positionUser == null) {
             return;
         }
 
@@ -181,7 +181,7 @@ public class OwnInstitute : UiElement {
         i => i.User
     };
 
-        await institutePositionUserService.Update(entry.EntryId, entry, institute, updateBy, null, response => DefaultErrorProvider.ShowDefaultEditSuccessMessage(response, popupService));
+        await institutePositionUserService.Update(entry.EntryId, entry, positionUser, updateBy, null, response => DefaultErrorProvider.ShowDefaultEditSuccessMessage(response, popupService));
         await RefreshData();
     }
 

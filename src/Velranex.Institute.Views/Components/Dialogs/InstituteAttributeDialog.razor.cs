@@ -232,14 +232,14 @@ public class InstituteAttributeDialog : ComponentBase
     {
         isLoading = true;
 
-        InstituteAttribute? response = await instituteAttributeService.Create(data, (response) =>
+        InstituteAttribute? result = await instituteAttributeService.Create(data, (response) =>
         {
             return DefaultErrorProvider.ShowDefaultCreateSuccessMessage(response, popupService);
         });
 
         isLoading = false;
 
-        if (response is not null)
+        if (result is not null)
         {
             MudDialog.Close();
         }
@@ -249,14 +249,14 @@ public class InstituteAttributeDialog : ComponentBase
     {
         isLoading = true;
 
-        bool response = await instituteAttributeService.Update(data.EntryId, Model, data, null, null, (response) =>
+        bool result = await instituteAttributeService.Update(data.EntryId, Model, data, null, null, (response) =>
         {
             return DefaultErrorProvider.ShowDefaultEditSuccessMessage(response, popupService);
         });
 
         isLoading = false;
 
-        if (response)
+        if (result)
         {
             MudDialog.Close();
         }

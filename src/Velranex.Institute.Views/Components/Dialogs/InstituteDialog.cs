@@ -461,15 +461,15 @@ namespace Velranex.Institute.Views.Components.Dialogs
             if(data.AttributesWithValues == null)
                 return;
 
-            var sd = new Dictionary<int, string>();
+            var attributeValues = new Dictionary<int, string>();
             foreach (var attributeWithValue in data.AttributesWithValues)
             {
                 if(attributeWithValue.Value == null)
                     continue;
 
-                sd.Add(attributeWithValue.EntryId, attributeWithValue.Value);
+                attributeValues.Add(attributeWithValue.EntryId, attributeWithValue.Value);
             }
-            data.AttributeValues = sd;
+            data.AttributeValues = attributeValues;
 
             await form.Validate();
 
@@ -539,8 +539,8 @@ namespace Velranex.Institute.Views.Components.Dialogs
         private async Task GetTypesWithDetails(InstituteType type)
         {
             isLoading = true;
-            var t = await instituteTypeService.GetTypeWithDetails(type.EntryId);
-            Attributes = t?.Attributes;
+            var typeWithDetails = await instituteTypeService.GetTypeWithDetails(type.EntryId);
+            Attributes = typeWithDetails?.Attributes;
 
             if (Attributes is not null)
             {

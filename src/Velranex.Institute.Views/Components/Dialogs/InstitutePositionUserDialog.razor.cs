@@ -174,9 +174,9 @@ public partial class InstitutePositionUserDialog
     private async Task Create()
     {
         isLoading = true;
-        InstitutePositionUser position = await institutePositionUserService.Create(data, response => DefaultErrorProvider.ShowDefaultCreateSuccessMessage(response, popupService));
+        InstitutePositionUser result = await institutePositionUserService.Create(data, response => DefaultErrorProvider.ShowDefaultCreateSuccessMessage(response, popupService));
         isLoading = false;
-        if (position is not null)
+        if (result is not null)
         {
             MudDialog.Close();
         }

@@ -209,15 +209,15 @@ namespace Velranex.Institute.Views.Components.Dialogs
                 null,
                 response => DefaultErrorProvider.ShowDefaultEditSuccessMessage(response, popupService));
 
-            var dataAttributesEntryIds = original?.Attributes?.Select(x => x.EntryId).ToList() ?? new List<int>();
-            var modelAttributesEntryIds = data.Attributes?.Select(x => x.EntryId).ToList() ?? new List<int>();
+            var originalAttributesEntryIds = original?.Attributes?.Select(x => x.EntryId).ToList() ?? new List<int>();
+            var modifiedAttributesEntryIds = data.Attributes?.Select(x => x.EntryId).ToList() ?? new List<int>();
 
-            var dataPositionsEntryIds = original?.Positions?.Select(x => x.EntryId).ToList() ?? new List<int>();
-            var modelPositionsEntryIds = data.Positions?.Select(x => x.EntryId).ToList() ?? new List<int>();
+            var originalPositionsEntryIds = original?.Positions?.Select(x => x.EntryId).ToList() ?? new List<int>();
+            var modifiedPositionsEntryIds = data.Positions?.Select(x => x.EntryId).ToList() ?? new List<int>();
 
             if (original != null && result)
             {
-                var (attributesToAdd, attributesToDelete) = Differences(dataAttributesEntryIds, modelAttributesEntryIds);
+                var (attributesToAdd, attributesToDelete) = Differences(originalAttributesEntryIds, modifiedAttributesEntryIds);
 
                 foreach (var item in attributesToAdd)
                 {
@@ -229,7 +229,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
                     await instituteTypeService.DeleteTypeAttribute(original.EntryId, item, response => DefaultErrorProvider.ShowDefaultEditSuccessMessage(response, popupService));
                 }
 
-                (var positionsToAdd, var positionsToDelete) = Differences(dataPositionsEntryIds, modelPositionsEntryIds);
+                (var positionsToAdd, var positionsToDelete) = Differences(originalPositionsEntryIds, modifiedPositionsEntryIds);
 
                 foreach (var item in positionsToAdd)
                 {
