@@ -45,93 +45,93 @@ namespace Velranex.Institute.Views.Pages
         /// <summary>
         /// Builds the render tree of the page
         /// </summary>
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
         {
             if (RenderInCurrentScope)
             {
-                __builder.OpenComponent<DataGrid<Models.InstituteType, Models.InstituteType>>(0);
-                __builder.AddAttribute(1, "Header", localization.GetString((InstituteLanguageModel x) => x.Menu.SubMenuBaseDatas.Type));
-                __builder.AddAttribute(2, "DataSource", new Func<Dictionary<string, IEnumerable<(string Value, string Display)>>, ( string SortColumn, string SortDirection), int, int, Task<IEnumerable<Models.InstituteType>>>((f, s, o, l) => ReadFilteredEntries(QueryObject.FromBasicParts(f, s, o, l))));
-                __builder.AddAttribute(3, "FilteredItemsCount", new Func<Dictionary<string, IEnumerable<(string Value, string Display)>>, Task<int>>(f => CountEntities(QueryObject.FromBasicParts(f))));
-                __builder.AddAttribute(4, "PageSizeOptions", new int[] { 10, 50, 70, 100 });
-                __builder.AddAttribute(5, "MultiSelection", false);
-                __builder.AddAttribute(6, "DefaultSorting", (( Expression<Func<Models.InstituteType, object>> Field,  SortDirection Direction)?)( u => u.CreatedAt, SortDirection.Descending));
-                __builder.AddAttribute(7, "Class", "mt-3");
-                __builder.AddAttribute(8, "UserPreferenceStorageKey", "InstituteTypeDataGrid");
-                __builder.AddAttribute(9, "Striped", true);
-                __builder.AddAttribute(10, "DataGridToolBarContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
+                builder.OpenComponent<DataGrid<Models.InstituteType, Models.InstituteType>>(0);
+                builder.AddAttribute(1, "Header", localization.GetString((InstituteLanguageModel x) => x.Menu.SubMenuBaseDatas.Type));
+                builder.AddAttribute(2, "DataSource", new Func<Dictionary<string, IEnumerable<(string Value, string Display)>>, ( string SortColumn, string SortDirection), int, int, Task<IEnumerable<Models.InstituteType>>>((f, s, o, l) => ReadFilteredEntries(QueryObject.FromBasicParts(f, s, o, l))));
+                builder.AddAttribute(3, "FilteredItemsCount", new Func<Dictionary<string, IEnumerable<(string Value, string Display)>>, Task<int>>(f => CountEntities(QueryObject.FromBasicParts(f))));
+                builder.AddAttribute(4, "PageSizeOptions", new int[] { 10, 50, 70, 100 });
+                builder.AddAttribute(5, "MultiSelection", false);
+                builder.AddAttribute(6, "DefaultSorting", (( Expression<Func<Models.InstituteType, object>> Field,  SortDirection Direction)?)( u => u.CreatedAt, SortDirection.Descending));
+                builder.AddAttribute(7, "Class", "mt-3");
+                builder.AddAttribute(8, "UserPreferenceStorageKey", "InstituteTypeDataGrid");
+                builder.AddAttribute(9, "Striped", true);
+                builder.AddAttribute(10, "DataGridToolBarContent", (Microsoft.AspNetCore.Components.RenderFragment)((toolbarBuilder) =>
                 {
-                    __builder2.OpenComponent<MudIconButton>(11);
-                    __builder2.AddAttribute(12, "Color", Color.Primary);
-                    __builder2.AddAttribute(13, "Variant", Variant.Filled);
-                    __builder2.AddAttribute(14, "DisableElevation", true);
-                    __builder2.AddAttribute(15, "Icon", Icons.Material.Filled.Refresh);
-                    __builder2.AddAttribute(16, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, RefreshData));
-                    __builder2.CloseComponent();
+                    toolbarBuilder.OpenComponent<MudIconButton>(11);
+                    toolbarBuilder.AddAttribute(12, "Color", Color.Primary);
+                    toolbarBuilder.AddAttribute(13, "Variant", Variant.Filled);
+                    toolbarBuilder.AddAttribute(14, "DisableElevation", true);
+                    toolbarBuilder.AddAttribute(15, "Icon", Icons.Material.Filled.Refresh);
+                    toolbarBuilder.AddAttribute(16, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, RefreshData));
+                    toolbarBuilder.CloseComponent();
                     if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Create))
                     {
-                        __builder2.OpenComponent<MudIconButton>(17);
-                        __builder2.AddAttribute(18, "Variant", Variant.Filled);
-                        __builder2.AddAttribute(19, "Color", Color.Tertiary);
-                        __builder2.AddAttribute(20, "DisableElevation", true);
-                        __builder2.AddAttribute(21, "Class", "ml-2");
-                        __builder2.AddAttribute(22, "Icon", Icons.Material.Filled.Add);
-                        __builder2.AddAttribute(23, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, CreateInstituteType));
-                        __builder2.CloseComponent();
+                        toolbarBuilder.OpenComponent<MudIconButton>(17);
+                        toolbarBuilder.AddAttribute(18, "Variant", Variant.Filled);
+                        toolbarBuilder.AddAttribute(19, "Color", Color.Tertiary);
+                        toolbarBuilder.AddAttribute(20, "DisableElevation", true);
+                        toolbarBuilder.AddAttribute(21, "Class", "ml-2");
+                        toolbarBuilder.AddAttribute(22, "Icon", Icons.Material.Filled.Add);
+                        toolbarBuilder.AddAttribute(23, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, CreateInstituteType));
+                        toolbarBuilder.CloseComponent();
                     }
                 }));
-                __builder.AddAttribute(24, "DataGridColumns", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
+                builder.AddAttribute(24, "DataGridColumns", (Microsoft.AspNetCore.Components.RenderFragment)((columnBuilder) =>
                 {
-                    __Blazor.Velranex.Institute.Views.Pages.InstituteType.TypeInference.CreateDataGridColumn_0<Velranex.Institute.Models.InstituteType>(__builder2, 25, 26, true, 27, true, 28, t => t.Name, 29, localization.GetString((InstituteLanguageModel x) => x.DataGrid.NameColumn), 30, (Models.InstituteType context) => (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                        __builder3.AddContent(31, localization.GetStringOrDefault(context.Name, ""));
+                    __Blazor.Velranex.Institute.Views.Pages.InstituteType.TypeInference.CreateDataGridColumn_0<Velranex.Institute.Models.InstituteType>(columnBuilder, 25, 26, true, 27, true, 28, t => t.Name, 29, localization.GetString((InstituteLanguageModel x) => x.DataGrid.NameColumn), 30, (Models.InstituteType context) => (Microsoft.AspNetCore.Components.RenderFragment)((cellBuilder) => {
+                        cellBuilder.AddContent(31, localization.GetStringOrDefault(context.Name, ""));
                     }                    ));
-                    __builder2.AddMarkupContent(32, "\r\n\r\n            ");
-                    __Blazor.Velranex.Institute.Views.Pages.InstituteType.TypeInference.CreateDataGridColumn_1<Velranex.Institute.Models.InstituteType>(__builder2, 33, 34, true, 35, true, 36, t => t.Description, 37, localization.GetString((InstituteLanguageModel x) => x.DataGrid.DescriptionColumn), 38, (Models.InstituteType context) => (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                        __builder3.AddContent(39, localization.GetStringOrDefault(context.Description, ""));
+                    columnBuilder.AddMarkupContent(32, "\r\n\r\n            ");
+                    __Blazor.Velranex.Institute.Views.Pages.InstituteType.TypeInference.CreateDataGridColumn_1<Velranex.Institute.Models.InstituteType>(columnBuilder, 33, 34, true, 35, true, 36, t => t.Description, 37, localization.GetString((InstituteLanguageModel x) => x.DataGrid.DescriptionColumn), 38, (Models.InstituteType context) => (Microsoft.AspNetCore.Components.RenderFragment)((cellBuilder) => {
+                        cellBuilder.AddContent(39, localization.GetStringOrDefault(context.Description, ""));
                     }                    ));
-                    __builder2.AddMarkupContent(40, "\r\n\r\n            ");
-                    __Blazor.Velranex.Institute.Views.Pages.InstituteType.TypeInference.CreateDataGridColumn_2<Velranex.Institute.Models.InstituteType>(__builder2, 41, 42, d => d.CreatedAt, 43, localization.GetString((InstituteLanguageModel x) => x.DataGrid.CreatedAtColumn), 44, true, 45, false, 46, (Models.InstituteType context) => (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                        __builder3.AddContent(47, localization.GetDateTimeAsString(context.CreatedAt, Core.Models.General.DateTimeType.DateTimeShort));
+                    columnBuilder.AddMarkupContent(40, "\r\n\r\n            ");
+                    __Blazor.Velranex.Institute.Views.Pages.InstituteType.TypeInference.CreateDataGridColumn_2<Velranex.Institute.Models.InstituteType>(columnBuilder, 41, 42, d => d.CreatedAt, 43, localization.GetString((InstituteLanguageModel x) => x.DataGrid.CreatedAtColumn), 44, true, 45, false, 46, (Models.InstituteType context) => (Microsoft.AspNetCore.Components.RenderFragment)((cellBuilder) => {
+                        cellBuilder.AddContent(47, localization.GetDateTimeAsString(context.CreatedAt, Core.Models.General.DateTimeType.DateTimeShort));
                     }                    ));
                 }));
-                __builder.AddAttribute(48, "DataGridRowActions", (Microsoft.AspNetCore.Components.RenderFragment<Velranex.Institute.Models.InstituteType>)((context) => (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                    __builder2.OpenComponent<MudStack>(49);
-                    __builder2.AddAttribute(50, "Class", "my-1");
-                    __builder2.AddAttribute(51, "Spacing", 1);
-                    __builder2.AddAttribute(52, "Row", true);
-                    __builder2.AddAttribute(53, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
+                builder.AddAttribute(48, "DataGridRowActions", (Microsoft.AspNetCore.Components.RenderFragment<Velranex.Institute.Models.InstituteType>)((context) => (Microsoft.AspNetCore.Components.RenderFragment)((actionsBuilder) => {
+                    actionsBuilder.OpenComponent<MudStack>(49);
+                    actionsBuilder.AddAttribute(50, "Class", "my-1");
+                    actionsBuilder.AddAttribute(51, "Spacing", 1);
+                    actionsBuilder.AddAttribute(52, "Row", true);
+                    actionsBuilder.AddAttribute(53, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((stackBuilder) =>
                     {
                         if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Update))
                         {
-                            __builder3.OpenComponent<MudIconButton>(54);
-                            __builder3.AddAttribute(55, "Icon", Icons.Material.Filled.Edit);
-                            __builder3.AddAttribute(56, "Variant", Variant.Outlined);
-                            __builder3.AddAttribute(57, "Size", Size.Small);
-                            __builder3.AddAttribute(58, "Color", Color.Info);
-                            __builder3.AddAttribute(59, "Title", localization.GetString((CoreLanguageModel x) => x.General.Edit));
-                            __builder3.AddAttribute(60, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => UpdateInstituteType(context)));
-                            __builder3.CloseComponent();
+                            stackBuilder.OpenComponent<MudIconButton>(54);
+                            stackBuilder.AddAttribute(55, "Icon", Icons.Material.Filled.Edit);
+                            stackBuilder.AddAttribute(56, "Variant", Variant.Outlined);
+                            stackBuilder.AddAttribute(57, "Size", Size.Small);
+                            stackBuilder.AddAttribute(58, "Color", Color.Info);
+                            stackBuilder.AddAttribute(59, "Title", localization.GetString((CoreLanguageModel x) => x.General.Edit));
+                            stackBuilder.AddAttribute(60, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => UpdateInstituteType(context)));
+                            stackBuilder.CloseComponent();
                         }
                         if (IsOperationAvailable<InstituteUiSettingsModel>(x => x.InstituteType?.Operations, UiOperation.Delete))
                         {
-                            __builder3.OpenComponent<MudIconButton>(61);
-                            __builder3.AddAttribute(62, "Icon", Icons.Material.Filled.Delete);
-                            __builder3.AddAttribute(63, "Variant", Variant.Outlined);
-                            __builder3.AddAttribute(64, "Size", Size.Small);
-                            __builder3.AddAttribute(65, "Color", Color.Error);
-                            __builder3.AddAttribute(66, "Title", localization.GetString((CoreLanguageModel x) => x.General.Delete));
-                            __builder3.AddAttribute(67, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => DeleteInstituteType(context)));
-                            __builder3.CloseComponent();
+                            stackBuilder.OpenComponent<MudIconButton>(61);
+                            stackBuilder.AddAttribute(62, "Icon", Icons.Material.Filled.Delete);
+                            stackBuilder.AddAttribute(63, "Variant", Variant.Outlined);
+                            stackBuilder.AddAttribute(64, "Size", Size.Small);
+                            stackBuilder.AddAttribute(65, "Color", Color.Error);
+                            stackBuilder.AddAttribute(66, "Title", localization.GetString((CoreLanguageModel x) => x.General.Delete));
+                            stackBuilder.AddAttribute(67, "OnClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => DeleteInstituteType(context)));
+                            stackBuilder.CloseComponent();
                         }
                     }));
-                    __builder2.CloseComponent();
+                    actionsBuilder.CloseComponent();
                 }
                 )));
-                __builder.AddComponentReferenceCapture(68, (__value) => {
-                    dataGrid = (Velranex.Core.Views.Components.DataGrid.DataGrid<Velranex.Institute.Models.InstituteType, Velranex.Institute.Models.InstituteType>)__value;
+                builder.AddComponentReferenceCapture(68, (value) => {
+                    dataGrid = (Velranex.Core.Views.Components.DataGrid.DataGrid<Velranex.Institute.Models.InstituteType, Velranex.Institute.Models.InstituteType>)value;
                 }
                 );
-                __builder.CloseComponent();
+                builder.CloseComponent();
             }
             else
             {

@@ -78,7 +78,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
         {
             builder.OpenComponent<PageLoad>(0);
             builder.AddAttribute(1, nameof(PageLoad.IsLoading), isLoading);
-            builder.AddAttribute(2, nameof(PageLoad.IsLoadingChanged), EventCallback.Factory.Create<bool>(this, __value => isLoading = __value));
+            builder.AddAttribute(2, nameof(PageLoad.IsLoadingChanged), EventCallback.Factory.Create<bool>(this, value => isLoading = value));
             builder.CloseComponent();
 
             builder.AddMarkupContent(3, @"
@@ -103,7 +103,7 @@ namespace Velranex.Institute.Views.Components.Dialogs
                         treeBuilder.AddAttribute(3, nameof(LanguageSelector.Margin), Margin.Dense);
                         treeBuilder.AddAttribute(4, nameof(LanguageSelector.Label), localization.GetString<CoreLanguageModel>(x => x.LanguageSelector.LanguageTitle));
                         treeBuilder.AddAttribute(5, nameof(LanguageSelector.SelectedLanguages), SelectedLanguages);
-                        treeBuilder.AddAttribute(6, nameof(LanguageSelector.SelectedLanguagesChanged), EventCallback.Factory.Create<HashSet<LanguageData>>(this, __value => SelectedLanguages = __value));
+                        treeBuilder.AddAttribute(6, nameof(LanguageSelector.SelectedLanguagesChanged), EventCallback.Factory.Create<HashSet<LanguageData>>(this, value => SelectedLanguages = value));
                         treeBuilder.AddComponentReferenceCapture(7, o => languages = (LanguageSelector)o);
                         treeBuilder.CloseComponent();
                     }));

@@ -44,32 +44,32 @@ public class InstitutePosition : UiElement
     /// Creates the view.
     /// </summary>
     /// <returns>The layout rendering tree.</returns>
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (RenderInCurrentScope)
         {
             #region GridInbox
 
-            __builder.OpenComponent<DataGrid<Models.InstitutePosition, Models.InstitutePosition>>(0);
-            __builder.AddAttribute(1, "Header",
+            builder.OpenComponent<DataGrid<Models.InstitutePosition, Models.InstitutePosition>>(0);
+            builder.AddAttribute(1, "Header",
                                    localization.GetString((InstituteLanguageModel x) => x.Menu.SubMenuBaseDatas.Position));
-            __builder.AddAttribute(2, "DataSource",
+            builder.AddAttribute(2, "DataSource",
                                    new Func<Dictionary<string, IEnumerable<(string, string)>>, (string, string), int, int,
                                        Task<IEnumerable<Models.InstitutePosition>>>(
                                        (f, s, o, l) => ReadFilteredEntries(QueryObject.FromBasicParts(f, s, o, l))));
-            __builder.AddAttribute(3, "FilteredItemsCount",
+            builder.AddAttribute(3, "FilteredItemsCount",
                                    new Func<Dictionary<string, IEnumerable<(string, string)>>, Task<int>>(
                                        (f) => CountEntities(QueryObject.FromBasicParts(f))));
-            __builder.AddAttribute(4, "PageSizeOptions", new[] { 10, 50, 70, 100 });
-            __builder.AddAttribute(5, "MultiSelection", false);
-            __builder.AddAttribute(6, "DefaultSorting",
+            builder.AddAttribute(4, "PageSizeOptions", new[] { 10, 50, 70, 100 });
+            builder.AddAttribute(5, "MultiSelection", false);
+            builder.AddAttribute(6, "DefaultSorting",
                                    ((Expression<Func<Models.InstitutePosition, object>>)(u => u.CreatedAt),
                                     SortDirection.Descending));
-            __builder.AddAttribute(7, "Class", "mt-3");
-            __builder.AddAttribute(8, "UserPreferenceStorageKey", "InstitutePositionDataGrid");
-            __builder.AddAttribute(9, "Striped", true);
+            builder.AddAttribute(7, "Class", "mt-3");
+            builder.AddAttribute(8, "UserPreferenceStorageKey", "InstitutePositionDataGrid");
+            builder.AddAttribute(9, "Striped", true);
 
-            __builder.AddAttribute(10, "DataGridToolBarContent", (RenderFragment)(toolBar =>
+            builder.AddAttribute(10, "DataGridToolBarContent", (RenderFragment)(toolBar =>
             {
                 toolBar.OpenComponent<MudIconButton>(11);
                 toolBar.AddAttribute(12, "Color", Color.Primary);
@@ -92,7 +92,7 @@ public class InstitutePosition : UiElement
                 }
             }));
 
-            __builder.AddAttribute(24, "DataGridColumns", (RenderFragment)(columns =>
+            builder.AddAttribute(24, "DataGridColumns", (RenderFragment)(columns =>
             {
                 columns.OpenComponent<DataGridColumn<Models.InstitutePosition>>(25);
                 columns.AddAttribute(26, "Filterable", true);
@@ -130,7 +130,7 @@ public class InstitutePosition : UiElement
                 columns.CloseComponent();
             }));
 
-            __builder.AddAttribute(46, "DataGridRowActions", (RenderFragment<Models.InstitutePosition>)(context => rowActions =>
+            builder.AddAttribute(46, "DataGridRowActions", (RenderFragment<Models.InstitutePosition>)(context => rowActions =>
             {
                 rowActions.OpenComponent<MudStack>(47);
                 rowActions.AddAttribute(48, "Class", "my-1");
@@ -167,8 +167,8 @@ public class InstitutePosition : UiElement
                 rowActions.CloseComponent();
             }));
 
-            __builder.AddComponentReferenceCapture(66, value => dataGrid = (IDataGrid<Models.InstitutePosition>)value);
-            __builder.CloseComponent();
+            builder.AddComponentReferenceCapture(66, value => dataGrid = (IDataGrid<Models.InstitutePosition>)value);
+            builder.CloseComponent();
 
             #endregion
         }
