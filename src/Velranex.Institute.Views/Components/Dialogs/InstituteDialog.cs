@@ -254,9 +254,9 @@ namespace Velranex.Institute.Views.Components.Dialogs
                                 grid.AddAttribute(4, nameof(MudItem.ChildContent), (RenderFragment) (item =>
                                 {
                                     item.OpenComponent<MudText>(0);
-                                    item.AddAttribute(1, nameof(MudText.ChildContent), (RenderFragment) (item =>
+                                    item.AddAttribute(1, nameof(MudText.ChildContent), (RenderFragment) (text =>
                                     {
-                                        item.AddContent(0, localization.GetString(attribute.Name));
+                                        text.AddContent(0, localization.GetString(attribute.Name));
                                     }));
                                     item.CloseComponent();
                                 }));
@@ -269,9 +269,9 @@ namespace Velranex.Institute.Views.Components.Dialogs
                                 grid.AddAttribute(9, nameof(MudItem.ChildContent), (RenderFragment) (item =>
                                 {
                                     item.OpenComponent<MudText>(0);
-                                    item.AddAttribute(1, nameof(MudText.ChildContent), (RenderFragment) (item =>
+                                    item.AddAttribute(1, nameof(MudText.ChildContent), (RenderFragment) (text =>
                                     {
-                                        item.AddContent(0, localization.GetEnumAsString<InstituteLanguageModel>(typeof(InstituteAttributeValueType), attribute.ValueType));
+                                        text.AddContent(0, localization.GetEnumAsString<InstituteLanguageModel>(typeof(InstituteAttributeValueType), attribute.ValueType));
                                     }));
                                     item.CloseComponent();
                                 }));
